@@ -1,0 +1,54 @@
+using System.Drawing;
+using Rhino.Display;
+using Rhino.Geometry;
+
+namespace RhinoPolyhedra.Commands.ZomeCommand
+{
+  /// <summary>
+  /// Draws the dome preview as wires in the current layer colour.
+  /// </summary>
+  public class ZomeConduit : DisplayConduit
+  {
+    public Mesh Mesh { get; set; }
+    public BoundingBox BoundingBox { get; set; }
+
+    protected override void CalculateBoundingBox(CalculateBoundingBoxEventArgs args)
+    {
+      base.CalculateBoundingBox(args);
+      if (null != Mesh)
+      {
+        // BoundingBox is never set by the code shown, so an empty box may be added even while a
+        // mesh exists.
+        args.IncludeBoundingBox(BoundingBox);
+      }
+    }
+
+    protected override void CalculateBoundingBoxZoomExtents(CalculateBoundingBoxEventArgs args)
+    {
+      base.CalculateBoundingBoxZoomExtents(args);
+      if (null != Mesh)
+      {
+        args.IncludeBoundingBox(BoundingBox);
+      }
+    }
+
+    protected override void DrawOverlay(DrawEventArgs args)
+    {
+      base.DrawOverlay(args);
+      if (null != Mesh)
+      {
+        if( null != args.RhinoDoc)
+        {
+          var rhino_doc = args.RhinoDoc;
+          if( null != rhino_doc)
+          {
+            // The wire colour comes from the current layer, so the preview matches where new
+            // objects go.
+            Color color = rhino_doc.Layers.CurrentLayer.Color;
+            args.Display.DrawMeshWires(Mesh, color);
+          }
+        }     
+      }
+    }
+  }
+}
