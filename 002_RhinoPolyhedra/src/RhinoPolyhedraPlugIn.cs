@@ -29,14 +29,14 @@ namespace RhinoPolyhedra
         /// Meshing and curve tolerance shared by every endpoint call.
         /// </summary>
         static double g_tolerance = 0.001;
-        static PolyhedronCommand.PolyhedronViewModel g_view_model;
+        static Commands.PolyhedronCommand.PolyhedronViewModel g_view_model;
         /// <summary>
         /// Builds the view model on first use and reuses it for every later call; the lazy creation
         /// has no locking.
         /// </summary>
-        static PolyhedronCommand.PolyhedronViewModel ViewModel()
+        static Commands.PolyhedronCommand.PolyhedronViewModel ViewModel()
         {
-            return g_view_model ?? (g_view_model = new PolyhedronCommand.PolyhedronViewModel());
+            return g_view_model ?? (g_view_model = new Commands.PolyhedronCommand.PolyhedronViewModel());
         }
 
         /// <summary>

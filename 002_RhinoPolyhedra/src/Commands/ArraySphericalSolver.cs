@@ -201,7 +201,7 @@ public class ArraySphericalSolver {
 
         Vector3d tangent;
 
-        if (ArraySphericalSpin.Meridian == Spin) {
+        if (ArraySphericalSpin.Pole == Spin) {
             tangent = new Vector3d(
                 cosinePolar * cosineAzimuth,
                 cosinePolar * sineAzimuth,

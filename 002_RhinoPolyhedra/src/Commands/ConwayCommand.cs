@@ -98,14 +98,14 @@ public class ConwayCommand : Rhino.Commands.Command {
         if (resultPoint == GetResult.Point) {
             RhinoView view = getPolyhedronPoint.View();
             if (view != null) {
-                if (getPolyhedronPoint.CalculateTransform(view.ActiveViewport, getPolyhedronPoint.Point(), out transform)) {
+                if (getPolyhedronPoint.CalculateTransform(view.ActiveViewport, getPolyhedronPoint.Point(), ref transform)) {
                     transformResult = transform.IsValid ? Result.Success : Result.Failure;
                 }
             }
         } else if (resultPoint == GetResult.Number) {
             RhinoView view = getPolyhedronPoint.View();
             if (view != null) {
-                if (getPolyhedronPoint.CalculateTransform(view.ActiveViewport, Math.Abs(getPolyhedronPoint.Number()), out transform)) {
+                if (getPolyhedronPoint.CalculateTransform(view.ActiveViewport, Math.Abs(getPolyhedronPoint.Number()), ref transform)) {
                     transformResult = transform.IsValid ? Result.Success : Result.Failure;
                 }
             }

@@ -77,9 +77,8 @@ namespace RhinoPolyhedra.Commands
 
         // Get the point to scale the dome.
         var result = gmp.Get();
-        // Choosing a command option makes Get return Cancel, so this path loops to rebuild rather
-        // than ending the command.
-        if (result == GetResult.Cancel)
+        // Choosing a command option loops to rebuild rather than ending the command.
+        if (result == GetResult.Option)
         {
           // Return to the GetPoint loop if the user selected a new option.
           var option = gmp.Option();

@@ -38,9 +38,8 @@ namespace RhinoPolyhedra.Commands
       while (true)
       {
         GetResult result = gp.Get();
-        // Cancel here means an option was changed; the prompt repeats until a center point is
-        // picked.
-        if (result == GetResult.Cancel)
+        // An option was changed; the prompt repeats until a center point is picked.
+        if (result == GetResult.Option)
           continue;
         else if (result == GetResult.Point)
           break;
@@ -72,7 +71,7 @@ namespace RhinoPolyhedra.Commands
         PolyhedraUtils.UnitizeMesh(mesh);
         gmp.Mesh = mesh;
         GetResult result = gmp.Get();
-        if (result == GetResult.Cancel)
+        if (result == GetResult.Option)
           continue;
         if (result == GetResult.Point)
         {

@@ -80,7 +80,7 @@ public class MeshFibonacciSphereCommand : Command
       if(get_rc == GetResult.Point)
       {
         var view = gsp.View();
-        if(view != null && gsp.CalculateTransform(view.ActiveViewport, gsp.Point(), out xform))
+        if(view != null && gsp.CalculateTransform(view.ActiveViewport, gsp.Point(), ref xform))
         {
           getResult = xform.IsValid ? Result.Success : Result.Nothing;
         }
@@ -90,7 +90,7 @@ public class MeshFibonacciSphereCommand : Command
       {
         var view = gsp.View();
         // A negative typed scale is made positive so the solid is never mirrored.
-        if(view != null && gsp.CalculateTransform(view.ActiveViewport, double.Abs(gsp.Number()), out xform))
+        if(view != null && gsp.CalculateTransform(view.ActiveViewport, double.Abs(gsp.Number()), ref xform))
         {
           getResult = xform.IsValid ? Result.Success : Result.Nothing;
         }

@@ -71,7 +71,8 @@ public class MeshQuadSphereCommand : Command
         // The typed radius is made positive so a negative entry still gives a valid sphere.
         double radius = double.Abs(gs.Number());
         var view = gs.View();
-        if(gs.CalculateTransform(view.ActiveViewport, radius, out Transform xform))
+        var xform = Transform.Identity;
+        if(gs.CalculateTransform(view.ActiveViewport, radius, ref xform))
         {
           var mesh = gs.Mesh;
           if(mesh is not null)
@@ -89,7 +90,8 @@ public class MeshQuadSphereCommand : Command
       {
         var pt = gs.Point();
         var view = gs.View();
-        if(gs.CalculateTransform(view.ActiveViewport, pt, out Transform xform))
+        var xform = Transform.Identity;
+        if(gs.CalculateTransform(view.ActiveViewport, pt, ref xform))
         {
           var mesh = gs.Mesh;
           if(mesh is not null)

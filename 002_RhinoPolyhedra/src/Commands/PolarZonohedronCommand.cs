@@ -81,7 +81,7 @@ public class PolarZonohedronCommand : Command
       if(rc == GetResult.Point)
       {
         var view = gs.View();
-        if(view != null && gs.CalculateTransform(view.ActiveViewport, gs.Point(), out xform))
+        if(view != null && gs.CalculateTransform(view.ActiveViewport, gs.Point(), ref xform))
         {
           result = xform.IsValid ? Result.Success : Result.Nothing;
         }
@@ -91,7 +91,7 @@ public class PolarZonohedronCommand : Command
       {
         var view = gs.View();
         // A negative typed scale is made positive so the solid is never mirrored.
-        if(view != null && gs.CalculateTransform(view.ActiveViewport, double.Abs(gs.Number()), out xform))
+        if(view != null && gs.CalculateTransform(view.ActiveViewport, double.Abs(gs.Number()), ref xform))
         {
           result = xform.IsValid ? Result.Success : Result.Nothing;
         }

@@ -87,7 +87,7 @@ namespace RhinoPolyhedra.Commands
           {
             var xformCalculated = gpTransform.CalculateTransform(view.ActiveViewport,
                                               gpTransform.Point(),
-                                              out xform);
+                                              ref xform);
             // A transform that could not be computed or is invalid fails the command rather than
             // adding a distorted mesh.
             rc = (xformCalculated && xform.IsValid) ? Result.Success : Result.Failure;
@@ -100,7 +100,7 @@ namespace RhinoPolyhedra.Commands
           {
             var xformCalculated = gpTransform.CalculateTransform(view.ActiveViewport,
                                               Math.Abs(gpTransform.Number()),
-                                              out xform);
+                                              ref xform);
             rc = (xformCalculated && xform.IsValid ) ? Result.Success : Result.Failure;
           }
         }

@@ -36,7 +36,7 @@ namespace RhinoPolyhedra.Commands
       // A stored root outside 1 to MAX_ROOT is replaced by the default of 1.
       int waterman_root = Settings.GetInteger("Root", 1, 1, MAX_ROOT);
       bool colorized = Settings.GetBool("Colorize", false);
-      var origin_type = Settings.GetEnumValue<WatermanOrigin>("Origin", WatermanOrigin.PathStart);
+      var origin_type = Settings.GetEnumValue<WatermanOrigin>("Origin", WatermanOrigin.AtomCenter);
 
       var gpTransform = new GetPolyhedronPoint(center);
       gpTransform.SetCommandPrompt("Scale factor or reference point");
@@ -124,7 +124,7 @@ namespace RhinoPolyhedra.Commands
         {
           var xformCalculated = gpTransform.CalculateTransform(view.ActiveViewport,
                                             gpTransform.Point(),
-                                            out xform);
+                                            ref xform);
           rc = (xformCalculated && xform.IsValid) ? Result.Success : Result.Failure;
         }
       }
@@ -135,7 +135,7 @@ namespace RhinoPolyhedra.Commands
         {
           var xformCalculated = gpTransform.CalculateTransform(view.ActiveViewport,
                                             Math.Abs(gpTransform.Number()),
-                                            out xform);
+                                            ref xform);
           rc = (xformCalculated && xform.IsValid) ? Result.Success : Result.Failure;
         }
       }
