@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Rhino.Geometry;
 
 namespace PolyhedraCommon.Extensions
@@ -8,7 +9,7 @@ namespace PolyhedraCommon.Extensions
     /// Newell's unit normal of a closed face outline, pointing to the side from which its corners
     /// run counter-clockwise; the zero vector for a degenerate outline.
     /// </summary>
-    public static Vector3d FaceNormal(this Polyline polyline)
+    public static Vector3d FaceNormal(this IList<Point3d> polyline)
     {
       var normal = Vector3d.Zero;
       for (int i = 0; i < polyline.Count; i++)

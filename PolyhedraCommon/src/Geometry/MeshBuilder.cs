@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using PolyhedraCommon.Extensions;
 using Rhino.Geometry;
 
 namespace PolyhedraCommon.Geometry
@@ -178,7 +179,7 @@ namespace PolyhedraCommon.Geometry
     /// </summary>
     public static Point3d[] Outward(Point3d[] polygon)
     {
-      return Normal(polygon) * (Vector3d)Centroid(polygon) < 0.0 ? polygon.Reverse().ToArray() : polygon;
+      return polygon.FaceNormal() * (Vector3d)Centroid(polygon) < 0.0 ? polygon.Reverse().ToArray() : polygon;
     }
 
     public static Point3d Centroid(IList<Point3d> polygon)
@@ -189,16 +190,6 @@ namespace PolyhedraCommon.Geometry
         sum += p;
       }
       return sum / polygon.Count;
-    }
-
-    public static Vector3d Normal(IList<Point3d> polygon)
-    {
-      var normal = Vector3d.Zero;
-      for (int i = 0; i < polygon.Count; i++)
-      {
-        normal += Vector3d.CrossProduct((Vector3d)polygon[i], (Vector3d)polygon[(i + 1) % polygon.Count]);
-      }
-      return normal;
     }
   }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using PolyhedraCommon.Extensions;
 using Rhino.Geometry;
 
 namespace PolyhedraCommon.Geometry.Conway
@@ -68,16 +69,7 @@ namespace PolyhedraCommon.Geometry.Conway
     /// <summary>Unit normal of a face (Newell's method), pointing outward.</summary>
     internal Vector3d Normal(int face)
     {
-      var n = Vector3d.Zero;
-      int[] f = m_faces[face];
-      for (int i = 0; i < f.Length; i++)
-      {
-        Point3d a = m_vertices[f[i]], b = m_vertices[f[(i + 1) % f.Length]];
-        n += new Vector3d((a.Y - b.Y) * (a.Z + b.Z), (a.Z - b.Z) * (a.X + b.X), (a.X - b.X) * (a.Y + b.Y));
-      }
-
-      n.Unitize();
-      return n;
+      return m_faces[face].Select(v => m_vertices[v]).ToArray().FaceNormal();
     }
 
     /// <summary>Mean distance from the centroid of a face to its vertices.</summary>
