@@ -121,7 +121,9 @@ namespace Polyhedra.Tests
       var obj = Assert.Single(doc.Objects);
       var mesh = Assert.IsType<Mesh>(obj.Geometry);
       Assert.Equal(name, obj.Attributes.Name);
-      Assert.Equal(3, Radius(mesh, Point3d.Origin), 6);
+      var center = mesh.GetBoundingBox(true).Center;
+      Assert.Equal(0, center.DistanceTo(Point3d.Origin), 6);
+      Assert.Equal(3, Radius(mesh, center), 6);
       if (vertexCount > 0)
         Assert.Equal(vertexCount, mesh.Vertices.Count);
     }
@@ -291,6 +293,7 @@ namespace Polyhedra.Tests
 
       model.OperatorString = "d(";
       Assert.DoesNotContain("Vertices: ", model.Statistics);
+      Assert.NotNull(model.Result);
       Assert.Equal(1, previews);
     }
 

@@ -166,7 +166,16 @@ namespace RhinoPolyhedra.Commands
             // Operators that may be added can depend on the current stack, so the Add button is
             // rechecked whenever the notation text changes.
             if (args.PropertyName == nameof(ConwayViewModel.OperatorString))
+            {
                 UpdateAddEnabled();
+                // Another operator may now stand at the selected row, so the panel is rebuilt,
+                // unless a stepper wrote the change.
+                if (!m_syncing)
+                {
+                    m_paramRow = -2;
+                    SyncParameterPanel();
+                }
+            }
         }
 
         /// <summary>
@@ -581,24 +590,33 @@ namespace RhinoPolyhedra.Commands
             RhinoDoc.ActiveDoc?.Views.Redraw();
         }
 
+        // Load follows each UnLoad when the panel is shown again, so it undoes what UnLoad
+        // stopped; the handlers are removed first, as the constructor has added them already.
+        protected override void OnLoad(EventArgs args)
+        {
+            base.OnLoad(args);
+
+            m_viewModel.PreviewChanged -= OnPreviewChanged;
+            m_viewModel.PreviewChanged += OnPreviewChanged;
+            m_viewModel.PropertyChanged -= OnViewModelPropertyChanged;
+            m_viewModel.PropertyChanged += OnViewModelPropertyChanged;
+            m_conduit.Enabled = true;
+        }
+
         protected override void OnUnLoad(EventArgs args)
         {
             base.OnUnLoad(args);
 
             if (m_viewModel != null)
+            {
+                m_viewModel.PreviewChanged -= OnPreviewChanged;
                 m_viewModel.PropertyChanged -= OnViewModelPropertyChanged;
+            }
 
-            // The conduit is disabled before being dropped so it stops drawing.
+            // The conduit is disabled so it stops drawing.
             if (m_conduit != null)
             {
                 m_conduit.Enabled = false;
-                m_conduit = null;
-            }
-
-            if (m_viewportControl != null)
-            {
-                m_viewportControl.Dispose();
-                m_viewportControl = null;
             }
         }
 
@@ -608,6 +626,14 @@ namespace RhinoPolyhedra.Commands
             // into the view model.
             if (m_gridView != null)
                 m_gridView.DataStore = null;
+
+            // The viewport is released here rather than at UnLoad, as a hidden panel may be
+            // shown again.
+            if (m_viewportControl != null)
+            {
+                m_viewportControl.Dispose();
+                m_viewportControl = null;
+            }
 
             base.Dispose(disposing);
         }

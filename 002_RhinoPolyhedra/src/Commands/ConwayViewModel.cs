@@ -463,8 +463,8 @@ namespace RhinoPolyhedra.Commands
 
         private void EvaluateNow()
         {
-            Build(m_seed, m_operatorString, out m_result, out string statistics, out Mesh mesh);
-            Apply(m_result, statistics, mesh);
+            Build(m_seed, m_operatorString, out ConwayMesh result, out string statistics, out Mesh mesh);
+            Apply(result, statistics, mesh);
         }
 
         // Pure geometry + statistics; Apply then publishes the result.

@@ -98,14 +98,14 @@ namespace RhinoPolyhedra.Commands
       if (rc != Result.Success)
         return rc;
 
-      // The final mesh is not unitized, unlike the preview, so its size depends on the transform
-      // applied to the relaxation's own scale.
+      // The final mesh is unitized like the preview, so the transform gives it the previewed size.
       Mesh new_mesh = GetMeshDiffuseSphere(number.CurrentValue, jiggle.CurrentValue);
       if (new_mesh == null)
       {
         RhinoApp.WriteLine("Unable to mesh diffuse sphere.");
         return Result.Cancel;
       }
+      PolyhedraUtils.UnitizeMesh(new_mesh);
       new_mesh.Transform(xform);
       doc.Objects.AddMesh(new_mesh);
       doc.Views.Redraw();

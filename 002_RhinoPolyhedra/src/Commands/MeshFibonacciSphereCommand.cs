@@ -105,14 +105,15 @@ public class MeshFibonacciSphereCommand : Command
     if(getResult != Result.Success)
       return getResult;
 
-    // The mesh is rebuilt rather than reusing the preview, and is not unitized here, so the
-    // transform applies to the raw hull.
+    // The mesh is rebuilt rather than reusing the preview, and unitized like it, so the transform
+    // gives it the previewed size.
     GeometryBase geom = GetMeshFibonacciSphere(optNumber.CurrentValue, optOffset.CurrentValue);
     if(geom == null)
     {
       RhinoApp.WriteLine("Unable to mesh Fibonacci sphere.");
       return Result.Nothing;
     }
+    PolyhedraUtils.UnitizeMesh(geom as Mesh);
     geom.Transform(xform);
     doc.Objects.AddMesh(geom as Mesh);
     doc.Views.Redraw();

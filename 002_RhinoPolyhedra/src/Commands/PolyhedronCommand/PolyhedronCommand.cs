@@ -217,7 +217,8 @@ namespace RhinoPolyhedra.Commands.PolyhedronCommand
             // Cosmetic attributes
             var attributes = doc.CreateDefaultAttributes();
             attributes.Name = polyhedron.Name;
-            var colorizer = fill ? new ColorMap() : null;
+            // Colouring applies to faces only, so curves keep the layer colour.
+            var colorizer = fill && output_type != OutputType.Curve ? new ColorMap() : null;
             if (colorizer != null)
                 attributes.ColorSource = ObjectColorSource.ColorFromObject;
 

@@ -120,9 +120,7 @@ namespace RhinoPolyhedra.Commands.PolyhedronCommand
 
       grid.SelectionChanged += (object sender, EventArgs args) =>
       {
-        // Reads the parent's DataContext, not this panel's, so it fails if the panel has no
-        // parent.
-        if ((Parent.DataContext is PolyhedronViewModel viewModel))
+        if ((DataContext is PolyhedronViewModel viewModel))
         {
           var item = grid.SelectedItem as PolyhedronItem;
           viewModel.OnSeletedItemChanged(item);
@@ -175,7 +173,7 @@ namespace RhinoPolyhedra.Commands.PolyhedronCommand
       // SortMethod value is ignored.
       grid.ColumnHeaderClick += (object sender, GridColumnEventArgs e) =>
       {
-        if (Parent.DataContext is PolyhedronViewModel viewModel)
+        if (DataContext is PolyhedronViewModel viewModel)
         {
           int column = grid.Columns.IndexOf(e.Column);
           if (Enum.IsDefined(typeof(PolyhedronViewModel.SortMethod), column))
@@ -251,20 +249,21 @@ namespace RhinoPolyhedra.Commands.PolyhedronCommand
     #endregion
 
     /// <summary>
-    /// Disabling the conduit stops it from drawing into viewports once the panel is unloaded.
+    /// Disabling the conduit stops it from drawing into viewports once the panel is unloaded;
+    /// loading the panel again enables it.
     /// </summary>
+    protected override void OnLoad(EventArgs args)
+    {
+      base.OnLoad(args);
+      if (m_conduit != null)
+        m_conduit.Enabled = true;
+    }
     protected override void OnUnLoad(EventArgs args)
     {
       base.OnUnLoad(args);
       if (m_conduit != null)
       {
         m_conduit.Enabled = false;
-        m_conduit = null;
-      }
-      if (m_viewportControl != null)
-      {
-        m_viewportControl.Dispose();
-        m_viewportControl = null;
       }
     }
     protected override void Dispose(bool disposing)
@@ -274,6 +273,12 @@ namespace RhinoPolyhedra.Commands.PolyhedronCommand
       if (m_gridView != null)
       {
         m_gridView.DataStore = null;
+      }
+      // The viewport is released here rather than at UnLoad, as a hidden panel may be shown again.
+      if (m_viewportControl != null)
+      {
+        m_viewportControl.Dispose();
+        m_viewportControl = null;
       }
       base.Dispose(disposing);
     }

@@ -155,6 +155,7 @@ namespace RhinoPolyhedra.Commands.TestCommands
 
                 if (bitmap != null)
                     archive.SetPreviewImage(bitmap);
+                bitmap?.Dispose();
 
                 // The meshes are built even when breps are written, since the preview image needs
                 // them.

@@ -78,6 +78,8 @@ namespace RhinoPolyhedra.Commands.ZomeCommand
         if (height < doc.ModelAbsoluteTolerance)
           return Result.Nothing;
       }
+      else if (result == GetResult.Cancel)
+        return Result.Cancel;
 
       // This also catches a height that was not finite.
       if (!RhinoMath.IsValidDouble(height))
@@ -120,6 +122,7 @@ namespace RhinoPolyhedra.Commands.ZomeCommand
             var xform = Transform.PlaneToPlane(Plane.WorldXY, viewModel.Plane);
             mesh.Transform(xform);
             conduit.Mesh = mesh;
+            conduit.BoundingBox = mesh.GetBoundingBox(true);
             doc.Views.Redraw();
           }
 

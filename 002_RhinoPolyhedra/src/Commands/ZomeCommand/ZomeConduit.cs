@@ -17,8 +17,6 @@ namespace RhinoPolyhedra.Commands.ZomeCommand
       base.CalculateBoundingBox(args);
       if (null != Mesh)
       {
-        // BoundingBox is never set by the code shown, so an empty box may be added even while a
-        // mesh exists.
         args.IncludeBoundingBox(BoundingBox);
       }
     }

@@ -240,6 +240,7 @@ namespace RhinoPolyhedra.Commands.ZomeCommand
         var xform = Transform.PlaneToPlane(Plane.WorldXY, m_viewModel.Plane);
         mesh.Transform(xform);
         m_conduit.Mesh = mesh;
+        m_conduit.BoundingBox = mesh.GetBoundingBox(true);
         m_doc.Views.Redraw();
       }
     }
