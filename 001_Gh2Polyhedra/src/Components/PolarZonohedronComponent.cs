@@ -77,7 +77,7 @@ namespace Gh2Polyhedra.Components
         access.AddError("Pitch is too large", $"Pitch must be less than {System.Math.PI / 2}.");
         return;
       }
-      if (length < 0)
+      if (length <= 0)
       {
         access.AddError("Length must be bigger than zero", "The length value must be greater than zero.");
         return;

@@ -59,7 +59,7 @@ namespace Gh2Polyhedra.Components
         access.AddError("Plane is invalid", "The input plane is not valid.");
         return;
       }
-      if (scale < 0)
+      if (scale <= 0)
       {
         access.AddError("Scale must be bigger than zero", "The scale value must be greater than zero.");
         return;
