@@ -62,8 +62,7 @@ namespace GhPolyhedra.Components
 				return;
 			}
 
-			// A scale of exactly zero passes this check and collapses the mesh to a single point.
-			if (scale < 0)
+			if (scale <= 0)
 			{
 				AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Scale must be bigger than zero");
 

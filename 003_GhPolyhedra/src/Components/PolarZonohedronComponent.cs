@@ -91,8 +91,7 @@ namespace GhPolyhedra.Components
 				return;
 			}
 
-			// A length of zero passes this check.
-			if (length < 0.0)
+			if (length <= 0.0)
 			{
 				AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Length must be bigger than zero");
 

@@ -68,7 +68,7 @@ namespace GhPolyhedra.Components
 				return;
 			}
 
-			if (scale < 0.0)
+			if (scale <= 0.0)
 			{
 				AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Scale must be bigger than zero");
 
