@@ -53,13 +53,13 @@ namespace RhinoPolyhedra
             var vm = ViewModel();
             // Looks up by display name first, then by type name, so either spelling of the shape
             // works.
-            Type p = vm.FindByName(polyhedronName) ?? vm.FindByType(polyhedronName);
-            if (null == p)
+            Type type = vm.FindByName(polyhedronName) ?? vm.FindByType(polyhedronName);
+            if (null == type)
             {
                 return null;
             }
             // Null if the found type cannot be made into a Polyhedron or its Create() fails.
-            if (!(Activator.CreateInstance(p) is Polyhedron tg) || !tg.Create())
+            if (!(Activator.CreateInstance(type) is Polyhedron polyhedron) || !polyhedron.Create())
             {
                 return null;
             }
@@ -68,11 +68,11 @@ namespace RhinoPolyhedra
             // Scale is about the target plane's origin, so the shape is moved onto the plane first
             // and then scaled there.
             xform = scale_xform * xform;
-            foreach (var face in tg.Faces)
+            foreach (var face in polyhedron.Faces)
             {
                 face.Transform(xform);
             }
-            return tg;
+            return polyhedron;
         }
 
         public static Mesh[] CreatePolyhedronMesh(string polyhedronName, Plane plane, double scale)
@@ -81,16 +81,16 @@ namespace RhinoPolyhedra
             {
                 return null;
             }
-            var tg = CreatePolyhedron(polyhedronName, plane, scale);
-            if (null == tg)
+            var polyhedron = CreatePolyhedron(polyhedronName, plane, scale);
+            if (null == polyhedron)
             {
                 return null;
             }
             // Open shapes come back as one mesh per face; solids come back as a single joined
             // mesh.
-            if (!tg.IsSolid)
+            if (!polyhedron.IsSolid)
             {
-                var meshes = tg.ToMeshFaces(g_tolerance);
+                var meshes = polyhedron.ToMeshFaces(g_tolerance);
                 if (null != meshes)
                 {
                     return meshes.ToArray();
@@ -98,7 +98,7 @@ namespace RhinoPolyhedra
             }
             else
             {
-                var mesh = tg.ToMesh(g_tolerance);
+                var mesh = polyhedron.ToMesh(g_tolerance);
                 if (null != mesh)
                 {
                     return new Mesh[] { mesh };
@@ -114,9 +114,9 @@ namespace RhinoPolyhedra
                 return null;
             }
 
-            var tg = CreatePolyhedron(polyhedronName, plane, scale);
+            var polyhedron = CreatePolyhedron(polyhedronName, plane, scale);
             // A failed lookup or creation gives null through the null-conditional chain.
-            var polylines = tg?.ToCurves(g_tolerance);
+            var polylines = polyhedron?.ToCurves(g_tolerance);
             return polylines?.ToArray();
         }
 

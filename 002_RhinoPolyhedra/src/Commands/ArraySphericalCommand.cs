@@ -46,9 +46,9 @@ namespace RhinoPolyhedra.Commands
             if (0 == objs.Count)
                 return Result.Nothing;
 
-            var pt = new GetPoint();
-            pt.SetCommandPrompt("Base point for objects to array");
-            if (pt.Get() != GetResult.Point)
+            var gp_base = new GetPoint();
+            gp_base.SetCommandPrompt("Base point for objects to array");
+            if (gp_base.Get() != GetResult.Point)
                 return Result.Cancel;
 
             // The union of all selected boxes is given to the preview conduit.
@@ -58,22 +58,22 @@ namespace RhinoPolyhedra.Commands
                 bbox.Union(obj.Geometry.GetBoundingBox(true));
             }
 
-            Point3d basePoint = pt.Point();
+            Point3d basePoint = gp_base.Point();
             // Falls back to the active view if the point was picked without one; its cplane sets
             // the copy orientation.
-            var view = pt.View() ?? doc.Views.ActiveView;
+            var view = gp_base.View() ?? doc.Views.ActiveView;
             if (view is null)
                 return Result.Failure;
             var cplane = view.ActiveViewport.ConstructionPlane();
 
-            var geom_pt = new GetPoint();
-            geom_pt.SetCommandPrompt("Center of sphere");
-            geom_pt.SetBasePoint(basePoint, true);
-            geom_pt.DrawLineFromPoint(basePoint, true);
-            if (geom_pt.Get() != GetResult.Point)
+            var gp_center = new GetPoint();
+            gp_center.SetCommandPrompt("Center of sphere");
+            gp_center.SetBasePoint(basePoint, true);
+            gp_center.DrawLineFromPoint(basePoint, true);
+            if (gp_center.Get() != GetResult.Point)
                 return Result.Cancel;
 
-            m_solver.Center = geom_pt.Point();
+            m_solver.Center = gp_center.Point();
 
             // Radii are set from the picked distance only on the first run; later runs keep what
             // the user last set.

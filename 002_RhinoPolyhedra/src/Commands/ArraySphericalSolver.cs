@@ -243,8 +243,8 @@ public class ArraySphericalSolver {
             // Picks the subdivision level whose icosphere vertex count, 10 times 4 to the level
             // plus 2 (12, 42, 162, ...), is nearest the request; geodesic mode only gets these
             // counts.
-            int faces = 10 * (int)Math.Pow(4.0, i) + 2;
-            int delta = Math.Abs(faces - count);
+            int vertices = 10 * (int)Math.Pow(4.0, i) + 2;
+            int delta = Math.Abs(vertices - count);
 
             if (delta < bestDelta) {
                 bestDelta = delta;

@@ -126,15 +126,15 @@ namespace RhinoPolyhedra.Commands
                 },
             };
 
-            var labels = new Label();
+            var statisticsLabel = new Label();
             // Two-way binding on a label; only the view model to label direction shows any text.
-            labels.TextBinding.BindDataContext((ConwayViewModel m) => m.Statistics, DualBindingMode.TwoWay);
+            statisticsLabel.TextBinding.BindDataContext((ConwayViewModel m) => m.Statistics, DualBindingMode.TwoWay);
 
             var statisticsGroup = new RhinoDialogTableLayout(false)
             {
                 Rows =
                 {
-                    new TableRow(new TableCell(labels)),
+                    new TableRow(new TableCell(statisticsLabel)),
                 },
             };
 

@@ -133,8 +133,8 @@ public class MeshFibonacciSphereCommand : Command
   /// <returns>Convex hull mesh of the Fibonacci points.</returns>
   private Mesh GetMeshFibonacciSphere(int number, double offset)
   {
-    var ss = offset < 0.0 ? new PolyhedraCommon.Geometry.MeshFibonacciSphere(number) : new PolyhedraCommon.Geometry.MeshFibonacciSphere(number, offset);
-    var points = ss.GetPoints();
+    var sphere = offset < 0.0 ? new PolyhedraCommon.Geometry.MeshFibonacciSphere(number) : new PolyhedraCommon.Geometry.MeshFibonacciSphere(number, offset);
+    var points = sphere.GetPoints();
     // A hull needs at least four points; fewer makes the method return null.
     if(points.Length < 4)
       return null;

@@ -140,18 +140,18 @@ internal class GetMeshTriangleSpherePoint : GetPoint
     {
       // When the cursor direction is parallel to the plane normal, the cross product vanishes, so
       // the plane's Y axis is used instead.
-      Vector3d pt_dir = (vec.IsParallelTo(plane.Normal) != 0) ? plane.YAxis : Vector3d.CrossProduct(plane.Normal, vec);
+      Vector3d yaxis = (vec.IsParallelTo(plane.Normal) != 0) ? plane.YAxis : Vector3d.CrossProduct(plane.Normal, vec);
       // The sphere is oriented so its local X axis points at the picked point.
-      plane = new(plane.Origin, vec, pt_dir);
+      plane = new(plane.Origin, vec, yaxis);
       if(plane.IsValid)
       {
         // compute
-        Mesh s = PolyhedraCommon.Geometry.MeshSphere.CreateTriangleSphere(Point3d.Origin, radius, MaxEdgeLength);
-        if(s is not null)
+        Mesh sphere = PolyhedraCommon.Geometry.MeshSphere.CreateTriangleSphere(Point3d.Origin, radius, MaxEdgeLength);
+        if(sphere is not null)
         {
           Transform xform = Transform.PlaneToPlane(Plane.WorldXY, plane);
-          s.Transform(xform);
-          mesh = s;
+          sphere.Transform(xform);
+          mesh = sphere;
         }
       }
     }

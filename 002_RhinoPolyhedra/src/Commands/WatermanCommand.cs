@@ -77,11 +77,11 @@ namespace RhinoPolyhedra.Commands
           update_polylines = false;
         }
         
-        int root = gpTransform.AddOptionInteger("Root", ref root_option);
+        int root_index = gpTransform.AddOptionInteger("Root", ref root_option);
         // Origin is an enum list with no option object, so its new value is read from the selected
         // list index.
-        int rayOidx = gpTransform.AddOptionEnumList("Origin", origin_type);
-        int col = gpTransform.AddOptionToggle("Colorize", ref colorized_option);
+        int origin_index = gpTransform.AddOptionEnumList("Origin", origin_type);
+        int colorize_index = gpTransform.AddOptionToggle("Colorize", ref colorized_option);
 
         // Get the command input. Need to rebuild geometry
         // when things change
@@ -96,19 +96,19 @@ namespace RhinoPolyhedra.Commands
         var option = gpTransform.Option();
         if (option != null)
         {
-          if (root == option.Index)
+          if (root_index == option.Index)
           {
             waterman_root = root_option.CurrentValue;
             update_polylines = true;
           }
-          else if (rayOidx == option.Index)
+          else if (origin_index == option.Index)
           {
             // This cast assumes the list index order matches the order of the WatermanOrigin
             // values.
             origin_type = (WatermanOrigin)option.CurrentListOptionIndex;
             update_polylines = true;
           }
-          else if( col == option.Index)
+          else if( colorize_index == option.Index)
           {
             // Colorize changes only how the result is added, so no rebuild is flagged.
             colorized = colorized_option.CurrentValue;

@@ -35,9 +35,8 @@ namespace RhinoPolyhedra.Helpers
             /// </summary>
             public override bool Equals(object obj)
             {
-                if (obj is FaceColor ft)
+                if (obj is FaceColor that)
                 {
-                    var that = ft;
                     if (Count == that.Count && Math.Abs(Length - that.Length) < TOLERANCE)
                         return true;
                 }
@@ -92,11 +91,11 @@ namespace RhinoPolyhedra.Helpers
                     }
                     // Perimeter rounded to 2 places, e.g. 5.996 becomes 6.00, before it is used as
                     // a key.
-                    FaceColor k= new FaceColor(input.TopologyEdges.Count, Math.Round(length, DIGITS));
-                    if (!m_map.TryGetValue(k, out color))
+                    FaceColor fc = new FaceColor(input.TopologyEdges.Count, Math.Round(length, DIGITS));
+                    if (!m_map.TryGetValue(fc, out color))
                     {
                         color = GetRandomKnownColor();
-                        m_map.Add(k, color);
+                        m_map.Add(fc, color);
                     }
                 }
             }

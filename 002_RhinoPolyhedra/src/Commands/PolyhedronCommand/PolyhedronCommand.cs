@@ -140,7 +140,7 @@ namespace RhinoPolyhedra.Commands.PolyhedronCommand
                 gt.ClearCommandOptions();
 
                 // A solid is offered all output types; an open shape gets only the three listed.
-                var option_examples = polyhedron.IsSolid ? 
+                var option_output = polyhedron.IsSolid ? 
                     gt.AddOptionEnumList("Output", output_type) :
                     gt.AddOptionEnumList("Output", output_type, OutputType.Curve, OutputType.Mesh, OutputType.Surface);
 
@@ -157,7 +157,7 @@ namespace RhinoPolyhedra.Commands.PolyhedronCommand
                     {
                         // The list position is mapped back through the enum values, which assumes
                         // the offered list follows enum order.
-                        if(option_examples == option.Index)
+                        if(option_output == option.Index)
                         {
                             var values = Enum.GetValues(typeof(OutputType)).Cast<OutputType>().ToList();
                             output_type = values[option.CurrentListOptionIndex];

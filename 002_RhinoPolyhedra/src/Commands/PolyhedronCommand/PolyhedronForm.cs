@@ -42,21 +42,21 @@ namespace RhinoPolyhedra.Commands.PolyhedronCommand
       var searchBox = CreateSearchBox();
       m_gridView = CreateGridView();
 
-      var layout_1 = new TableLayout();
-      layout_1.Rows.Add(new TableRow(new TableCell(m_viewportControl)));
+      var viewportLayout = new TableLayout();
+      viewportLayout.Rows.Add(new TableRow(new TableCell(m_viewportControl)));
 
-      var layout_2 = new RhinoDialogTableLayout(false) { new TableRow(new TableCell(dropDown)) };
-      var layout_3 = new RhinoDialogTableLayout(false) { new TableRow(new TableCell(searchBox)), new TableRow(new TableCell(m_gridView)) };
+      var categoryLayout = new RhinoDialogTableLayout(false) { new TableRow(new TableCell(dropDown)) };
+      var polyhedronLayout = new RhinoDialogTableLayout(false) { new TableRow(new TableCell(searchBox)), new TableRow(new TableCell(m_gridView)) };
 
       // Only the viewport row and the grid row stretch in height; the labels and drop-down keep
       // their natural size.
       Content = new RhinoDialogTableLayout(false)
       {
-        { new TableRow(new TableCell(layout_1)) { ScaleHeight = true } },
+        { new TableRow(new TableCell(viewportLayout)) { ScaleHeight = true } },
         labelCategory,
-        layout_2,
+        categoryLayout,
         labelPolyhedron,
-        { new TableRow(new TableCell(layout_3)) { ScaleHeight = true } },
+        { new TableRow(new TableCell(polyhedronLayout)) { ScaleHeight = true } },
       };
 
       // This subscription is never removed, so the view model keeps a reference to this form.
@@ -123,7 +123,7 @@ namespace RhinoPolyhedra.Commands.PolyhedronCommand
         if ((DataContext is PolyhedronViewModel viewModel))
         {
           var item = grid.SelectedItem as PolyhedronItem;
-          viewModel.OnSeletedItemChanged(item);
+          viewModel.OnSelectedItemChanged(item);
         }
       };
 

@@ -33,47 +33,47 @@ namespace RhinoPolyhedra.Commands.ZomeCommand
     protected override Result RunCommand(RhinoDoc doc, RunMode mode)
     {
       // Get base point
-      var go1 = new GetPoint();
-      go1.SetCommandPrompt("Base of zonohedron dome");
-      go1.Get();
-      if (go1.CommandResult() != Result.Success)
-        return go1.CommandResult();
+      var gp = new GetPoint();
+      gp.SetCommandPrompt("Base of zonohedron dome");
+      gp.Get();
+      if (gp.CommandResult() != Result.Success)
+        return gp.CommandResult();
 
-      var point0 = go1.Point();
-      var view = go1.View();
+      var basePoint = gp.Point();
+      var view = gp.View();
       if (null == view)
         return Result.Failure;
 
       // The dome uses the active construction plane moved to the picked base point, so it follows
       // that view's orientation.
       var plane = view.ActiveViewport.ConstructionPlane();
-      plane.Origin = go1.Point();
+      plane.Origin = gp.Point();
 
       // Get Height
-      go1.SetCommandPrompt("Height of zonohedron dome");
-      go1.SetDefaultNumber(Height);
-      go1.SetBasePoint(point0, true);
-      go1.DrawLineFromPoint(point0, true);
-      go1.AcceptNumber(true, false);
+      gp.SetCommandPrompt("Height of zonohedron dome");
+      gp.SetDefaultNumber(Height);
+      gp.SetBasePoint(basePoint, true);
+      gp.DrawLineFromPoint(basePoint, true);
+      gp.AcceptNumber(true, false);
       // Pressing Enter accepts the remembered default height.
-      go1.AcceptNothing(true);
-      var line = new Line(point0, point0 + plane.ZAxis);
+      gp.AcceptNothing(true);
+      var line = new Line(basePoint, basePoint + plane.ZAxis);
       // The height pick is held to the plane's normal through the base point.
-      go1.Constrain(line);
+      gp.Constrain(line);
 
       double height = Height;
-      var result = go1.Get();
+      var result = gp.Get();
       if (result == GetResult.Number)
       {
         // A typed negative height is treated as its absolute value.
-        height = Math.Abs(go1.Number());
+        height = Math.Abs(gp.Number());
         // Check for 0 length extrusion
         if (height < doc.ModelAbsoluteTolerance)
           return Result.Nothing;
       }
       else if (result == GetResult.Point)
       {
-        height = go1.Point().DistanceTo(point0);
+        height = gp.Point().DistanceTo(basePoint);
         // Check for 0 length extrusion
         if (height < doc.ModelAbsoluteTolerance)
           return Result.Nothing;
@@ -88,7 +88,7 @@ namespace RhinoPolyhedra.Commands.ZomeCommand
       var viewModel = new ZomeViewModel(ViewModelSettings) { Plane = plane, Height = height };
 
       var conduit = new ZomeConduit { Enabled = true };
-      Mesh brep;
+      Mesh dome;
 
       if (mode == RunMode.Interactive)
       {
@@ -190,12 +190,12 @@ namespace RhinoPolyhedra.Commands.ZomeCommand
 
       conduit.Enabled = false;
 
-      brep = viewModel.CreateZome();
-      if (null != brep)
+      dome = viewModel.CreateZome();
+      if (null != dome)
       {
         var xform = Transform.PlaneToPlane(Plane.WorldXY, viewModel.Plane);
-        brep.Transform(xform);
-        doc.Objects.Add(brep);
+        dome.Transform(xform);
+        doc.Objects.Add(dome);
 
         // Save the settings
         ViewModelSettings = viewModel.GetSettings();

@@ -287,7 +287,7 @@ namespace RhinoPolyhedra.Commands.PolyhedronCommand
     /// Called from the grid's SelectionChanged; the field is set directly, so no change check runs
     /// and the event fires again even for the same item. A null item clears the field silently.
     /// </summary>
-    public void OnSeletedItemChanged(PolyhedronItem item)
+    public void OnSelectedItemChanged(PolyhedronItem item)
     {
       m_selected_item = item;
       if (m_selected_item != null)
