@@ -113,7 +113,7 @@ public class ArraySphericalSolver {
             return wanted;
         }
 
-        int initial = (int)Math.Ceiling((double)wanted / fraction);
+        int initial = (int)Math.Ceiling(wanted / fraction);
         int best = initial;
         int bestDelta = int.MaxValue;
 

@@ -579,8 +579,7 @@ namespace RhinoPolyhedra.Commands
 
             // Display mode, projection, target and zoom are set again on every preview so each new
             // mesh fits the view, centred on the origin.
-            var description = DisplayModeDescription.GetDisplayMode(DisplayModeDescription.ShadedId);
-            m_viewportControl.Viewport.DisplayMode = description;
+            m_viewportControl.Viewport.DisplayMode = DisplayModeDescription.GetDisplayMode(DisplayModeDescription.ShadedId);
             m_viewportControl.Viewport.SetProjection(DefinedViewportProjection.Perspective, "Conway", true);
             m_viewportControl.Viewport.SetCameraTarget(Point3d.Origin, true);
             m_viewportControl.Viewport.ZoomBoundingBox(m_conduit.BoundingBox);

@@ -423,9 +423,7 @@ namespace RhinoPolyhedra.Commands
                 Operators.Clear();
                 foreach (ConwayToken token in ConwayNotation.Tokenize(m_operatorString))
                 {
-                    string p0 = "";
-                    string p1 = "";
-                    string p2 = "";
+                    string[] cols = { "", "", "" };
 
                     // One column per parameter the operator takes (up to three);
                     // blank when the operator has no parameters.
@@ -437,22 +435,16 @@ namespace RhinoPolyhedra.Commands
                         for (int i = 0; i < n; i++)
                         {
                             double v = token.Arg(i, info.Parameters[i].Default);
-                            // The columns are copied into an array so index i can select which of
-                            // the three strings to overwrite.
-                            string[] cols = { p0, p1, p2 };
                             // Integer parameters are rounded for display; other values keep at
                             // most three decimals in invariant culture so the text does not depend
                             // on locale.
                             cols[i] = info.Parameters[i].IsInteger
                                           ? ((int)Math.Round(v)).ToString(System.Globalization.CultureInfo.InvariantCulture)
                                           : v.ToString("0.###", System.Globalization.CultureInfo.InvariantCulture);
-                            p0 = cols[0];
-                            p1 = cols[1];
-                            p2 = cols[2];
                         }
                     }
 
-                    Operators.Add(new ConwayOperatorItem(token.Symbol, NameOf(token.Symbol), p0, p1, p2));
+                    Operators.Add(new ConwayOperatorItem(token.Symbol, NameOf(token.Symbol), cols[0], cols[1], cols[2]));
                 }
             }
             finally

@@ -136,8 +136,7 @@ namespace RhinoPolyhedra.Commands
       Point3d[] pts = mds.GetPoints();
       if (pts.Length < 4)
         return null;
-      Mesh mesh = PolyhedraUtils.MeshFromConvexHull(pts);
-      return mesh;
+      return PolyhedraUtils.MeshFromConvexHull(pts);
     }
   }
 }

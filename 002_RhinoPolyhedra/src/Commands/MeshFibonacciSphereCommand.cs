@@ -107,15 +107,15 @@ public class MeshFibonacciSphereCommand : Command
 
     // The mesh is rebuilt rather than reusing the preview, and unitized like it, so the transform
     // gives it the previewed size.
-    GeometryBase geom = GetMeshFibonacciSphere(optNumber.CurrentValue, optOffset.CurrentValue);
+    Mesh geom = GetMeshFibonacciSphere(optNumber.CurrentValue, optOffset.CurrentValue);
     if(geom == null)
     {
       RhinoApp.WriteLine("Unable to mesh Fibonacci sphere.");
       return Result.Nothing;
     }
-    PolyhedraUtils.UnitizeMesh(geom as Mesh);
+    PolyhedraUtils.UnitizeMesh(geom);
     geom.Transform(xform);
-    doc.Objects.AddMesh(geom as Mesh);
+    doc.Objects.AddMesh(geom);
     doc.Views.Redraw();
 
     // Values are remembered only after a mesh is added, so a cancelled run keeps the previous

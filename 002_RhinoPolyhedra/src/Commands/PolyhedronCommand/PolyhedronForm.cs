@@ -189,9 +189,7 @@ namespace RhinoPolyhedra.Commands.PolyhedronCommand
 
     private ViewportControl CreateViewportControl()
     {
-        var control = new ViewportControl();
-
-        return control;
+        return new ViewportControl();
     }
     #endregion
 
@@ -207,8 +205,7 @@ namespace RhinoPolyhedra.Commands.PolyhedronCommand
         // without recalculating.
         m_conduit.BoundingBox = mesh.GetBoundingBox(true);
 
-        var mode = DisplayModeDescription.GetDisplayMode(DisplayModeDescription.ShadedId);
-        m_viewportControl.Viewport.DisplayMode = mode;
+        m_viewportControl.Viewport.DisplayMode = DisplayModeDescription.GetDisplayMode(DisplayModeDescription.ShadedId);
         // Resets to perspective looking at the origin, then zooms to the new mesh, so each
         // selection is framed from a fresh camera.
         m_viewportControl.Viewport.SetProjection(DefinedViewportProjection.Perspective, "Polyhedron", true);

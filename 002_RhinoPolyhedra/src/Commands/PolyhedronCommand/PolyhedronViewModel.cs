@@ -56,7 +56,7 @@ namespace RhinoPolyhedra.Commands.PolyhedronCommand
         {
           if (polyhedron.Create())
           {
-            return (polyhedron.ToMesh(1.0e-3));
+            return polyhedron.ToMesh(1.0e-3);
           }
         }
 

@@ -10,7 +10,6 @@ using RhinoPolyhedra.Commands.ZomeCommand;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using EtoFiles = Eto.Forms.FileDialog;
 
 namespace RhinoPolyhedra.Commands.TestCommands
 {

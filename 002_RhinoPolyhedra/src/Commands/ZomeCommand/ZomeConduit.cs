@@ -37,15 +37,11 @@ namespace RhinoPolyhedra.Commands.ZomeCommand
       {
         if( null != args.RhinoDoc)
         {
-          var rhino_doc = args.RhinoDoc;
-          if( null != rhino_doc)
-          {
-            // The wire colour comes from the current layer, so the preview matches where new
-            // objects go.
-            Color color = rhino_doc.Layers.CurrentLayer.Color;
-            args.Display.DrawMeshWires(Mesh, color);
-          }
-        }     
+          // The wire colour comes from the current layer, so the preview matches where new
+          // objects go.
+          Color color = args.RhinoDoc.Layers.CurrentLayer.Color;
+          args.Display.DrawMeshWires(Mesh, color);
+        }
       }
     }
   }

@@ -191,7 +191,7 @@ namespace RhinoPolyhedra.Commands.ZomeCommand
     {
       if (sender is Slider slider && args.PropertyName.Equals(nameof(Slider.Value1)))
       {
-        var angle = (double)slider.Value1;
+        var angle = slider.Value1;
         if (m_viewModel.AngleDegrees != angle)
         {
           m_viewModel.AngleDegrees = angle;
@@ -204,7 +204,7 @@ namespace RhinoPolyhedra.Commands.ZomeCommand
     {
       if (sender is Slider slider && args.PropertyName.Equals(nameof(Slider.Value1)))
       {
-        var prop = (double)slider.Value1;
+        var prop = slider.Value1;
         if (m_viewModel.CutProportion != prop)
         {
           m_viewModel.CutProportion = prop;
@@ -217,7 +217,7 @@ namespace RhinoPolyhedra.Commands.ZomeCommand
     {
       if (sender is Slider slider && args.PropertyName.Equals(nameof(Slider.Value1)))
       {
-        var ratio = (double)slider.Value1;
+        var ratio = slider.Value1;
         if (m_viewModel.KiteRatio != ratio)
         {
           m_viewModel.KiteRatio = ratio;
