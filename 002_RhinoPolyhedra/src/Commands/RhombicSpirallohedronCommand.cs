@@ -56,7 +56,7 @@ namespace RhinoPolyhedra.Commands
       // redraws the preview before asking again.
       while (true)
       {
-        // Update the mesh based on slider positions
+        // Update the mesh based on option values
         mesh = RhombicSpirallohedron.CreateKArmed(countOption.CurrentValue, widthOption.CurrentValue);
 
         if (mesh == null)

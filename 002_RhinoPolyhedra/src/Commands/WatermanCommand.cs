@@ -16,7 +16,7 @@ namespace RhinoPolyhedra.Commands
   /// <summary>Creates Waterman polyhedron</summary>
   public class WatermanCommand : Command
   {
-    // Maximum slider allowed
+    // Lower bound for the root, used both when reading the stored value and for the Root option.
     const int MIN_ROOT = 1;
     /// <summary>
     /// Upper bound for the root, used both when reading the stored value and for the Root option.
@@ -33,8 +33,8 @@ namespace RhinoPolyhedra.Commands
         return gp.CommandResult();
 
       var center = gp.Point();
-      // A stored root outside 1 to MAX_ROOT is replaced by the default of 1.
-      int waterman_root = Settings.GetInteger("Root", 1, 1, MAX_ROOT);
+      // A stored root outside MIN_ROOT to MAX_ROOT is replaced by the default of 1.
+      int waterman_root = Settings.GetInteger("Root", 1, MIN_ROOT, MAX_ROOT);
       bool colorized = Settings.GetBool("Colorize", false);
       var origin_type = Settings.GetEnumValue<WatermanOrigin>("Origin", WatermanOrigin.AtomCenter);
 

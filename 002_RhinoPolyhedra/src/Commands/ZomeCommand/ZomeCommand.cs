@@ -114,7 +114,7 @@ namespace RhinoPolyhedra.Commands.ZomeCommand
         GetResult res;
         while (true)
         {
-          // Update the mesh based on slider positions
+          // Update the mesh based on option values
           var mesh = viewModel.CreateZome();
           if (null != mesh)
           {
