@@ -88,10 +88,10 @@ namespace GhPolyhedra.Components
 			var mesh = MeshSphere.CreateQuadSphere(density);
 			// The sphere is built around the world origin, so it is first moved onto the input
 			// plane.
-			var identity = Transform.PlaneToPlane(Plane.WorldXY, plane);
+			var toPlane = Transform.PlaneToPlane(Plane.WorldXY, plane);
 			// Scaling about the input plane after the move keeps the sphere centred on the plane
 			// origin; Rhino applies the right-hand transform first.
-			var xform = Transform.Scale(plane, scale, scale, scale) * identity;
+			var xform = Transform.Scale(plane, scale, scale, scale) * toPlane;
 
 			mesh.Transform(xform);
 

@@ -47,11 +47,11 @@ namespace GhPolyhedra.Components
 
 			var plane = Plane.WorldXY;
 			var radius = 1.0;
-			var maxEdgelengh = 1.0;
+			var maxEdgeLength = 1.0;
 
 			if (!data.GetData(0, ref plane)) { return; }
 			if (!data.GetData(1, ref radius)) { return; }
-			if (!data.GetData(2, ref maxEdgelengh)) { return; }
+			if (!data.GetData(2, ref maxEdgeLength)) { return; }
 
 			if (!plane.IsValid)
 			{
@@ -69,7 +69,7 @@ namespace GhPolyhedra.Components
 				return;
 			}
 
-			if (maxEdgelengh <= 0.0)
+			if (maxEdgeLength <= 0.0)
 			{
 				AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "MaxEdgeLength must be bigger than zero");
 
@@ -78,7 +78,7 @@ namespace GhPolyhedra.Components
 
 			// The sphere is built at the world origin with its final radius, so only a
 			// plane-to-plane move is needed afterwards and no scale is applied.
-			var mesh = MeshSphere.CreateTriangleSphere(Point3d.Origin, radius, maxEdgelengh);
+			var mesh = MeshSphere.CreateTriangleSphere(Point3d.Origin, radius, maxEdgeLength);
 
 			// A null result from CreateTriangleSphere is reported as an error and leaves the
 			// output empty.
@@ -89,9 +89,9 @@ namespace GhPolyhedra.Components
 				return;
 			}
 
-			var identity = Transform.PlaneToPlane(Plane.WorldXY, plane);
+			var toPlane = Transform.PlaneToPlane(Plane.WorldXY, plane);
 
-			mesh.Transform(identity);
+			mesh.Transform(toPlane);
 
 			data.SetData(0, mesh);
 		}

@@ -101,9 +101,9 @@ namespace GhPolyhedra.Components
 				return;
 			}
 
-			var indentity = Transform.PlaneToPlane(Plane.WorldXY, plane);
+			var toPlane = Transform.PlaneToPlane(Plane.WorldXY, plane);
 			// The faces are moved onto the plane first and then scaled about it.
-			var xform = Transform.Scale(plane, scale, scale, scale) * indentity;
+			var xform = Transform.Scale(plane, scale, scale, scale) * toPlane;
 
 			// Faces are transformed in place before they are converted, so the curves and meshes
 			// come out already placed.

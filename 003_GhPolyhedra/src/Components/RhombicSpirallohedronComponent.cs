@@ -101,12 +101,12 @@ namespace GhPolyhedra.Components
 			// of arms and width.
 			PolyhedraUtils.UnitizeMesh(mesh);
 
-			var indentity = Transform.PlaneToPlane(Plane.WorldXY, plane);
+			var toPlane = Transform.PlaneToPlane(Plane.WorldXY, plane);
 			// Here the scale transform is combined at the call below; the move onto the plane
 			// still happens before the scale.
 			var xform = Transform.Scale(plane, scale, scale, scale);
 
-			mesh.Transform(xform * indentity);
+			mesh.Transform(xform * toPlane);
 
 			data.SetData(0, mesh);
 		}
