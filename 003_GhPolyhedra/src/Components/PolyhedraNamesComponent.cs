@@ -61,9 +61,7 @@ namespace GhPolyhedra.Components
 			// in the error message.
 			if (0 == names.Length)
 			{
-				var message = category + " not found";
-
-				AddRuntimeMessage(GH_RuntimeMessageLevel.Error, message);
+				AddRuntimeMessage(GH_RuntimeMessageLevel.Error, category + " not found");
 
 				return;
 			}

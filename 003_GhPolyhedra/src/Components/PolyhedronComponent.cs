@@ -82,9 +82,7 @@ namespace GhPolyhedra.Components
 
 			if (null == type)
 			{
-				var message = name + " not found";
-
-				AddRuntimeMessage(GH_RuntimeMessageLevel.Error, message);
+				AddRuntimeMessage(GH_RuntimeMessageLevel.Error, name + " not found");
 
 				return;
 			}
@@ -94,9 +92,7 @@ namespace GhPolyhedra.Components
 			// a creation error.
 			if (!(Activator.CreateInstance(type) is Polyhedron polyhedron) || !polyhedron.Create())
 			{
-				var message = name + " creation error";
-
-				AddRuntimeMessage(GH_RuntimeMessageLevel.Error, message);
+				AddRuntimeMessage(GH_RuntimeMessageLevel.Error, name + " creation error");
 
 				return;
 			}
