@@ -60,8 +60,7 @@ namespace GhPolyhedra.Components
 				return;
 			}
 
-			// Radius and edge length must be strictly positive, unlike the scale checks in the
-			// other components.
+			// Radius and edge length must be strictly positive.
 			if (radius <= 0.0)
 			{
 				AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Radius must be bigger than zero");

@@ -64,7 +64,6 @@ namespace GhPolyhedra.Components
 				return;
 			}
 
-			// Unlike the quad sphere and polyhedron components, zero scale is rejected here.
 			if (scale <= 0.0)
 			{
 				AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Scale must be bigger than zero");
