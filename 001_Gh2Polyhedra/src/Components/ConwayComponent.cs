@@ -109,10 +109,10 @@ namespace Gh2Polyhedra.Components
         return;
       }
 
-      Transform defineTransform = Transform.PlaneToPlane(Plane.WorldXY, plane);
+      Transform toPlane = Transform.PlaneToPlane(Plane.WorldXY, plane);
       // Product is applied right to left: first map from world XY onto the plane, then scale about
       // the plane origin, so scale 2 doubles size in place.
-      Transform posTransform = Transform.Scale(plane, scale, scale, scale) * defineTransform;
+      Transform placement = Transform.Scale(plane, scale, scale, scale) * toPlane;
 
       // Curves and mesh both come from the same evaluated result and share one transform so they
       // stay aligned.
@@ -121,12 +121,12 @@ namespace Gh2Polyhedra.Components
       for (int i = 0; i < polylines.Length; i++)
       {
         PolylineCurve curve = new PolylineCurve(polylines[i]);
-        curve.Transform(posTransform);
+        curve.Transform(placement);
         curves[i] = curve;
       }
 
       Mesh resultMesh = result.ToRhinoMesh();
-      resultMesh.Transform(posTransform);
+      resultMesh.Transform(placement);
 
       // Curves are set as a twig, one list per solution, matching the List access of that output.
       access.SetTwig(0, curves);

@@ -94,11 +94,11 @@ namespace Gh2Polyhedra.Components
         return;
       }
 
-      Transform defineTransform = Transform.PlaneToPlane(Plane.WorldXY, plane);
+      Transform toPlane = Transform.PlaneToPlane(Plane.WorldXY, plane);
       // Scale is about the target plane origin, so it must multiply after the plane-to-plane map,
       // which the product order on the next line ensures.
-      Transform posTransform = Transform.Scale(plane, scale, scale, scale);
-      result.Transform(posTransform * defineTransform);
+      Transform scaling = Transform.Scale(plane, scale, scale, scale);
+      result.Transform(scaling * toPlane);
 
       access.SetItem(0, result);
     }

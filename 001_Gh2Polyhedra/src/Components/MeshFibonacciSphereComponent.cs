@@ -79,9 +79,9 @@ namespace Gh2Polyhedra.Components
         return;
       }
 
-      Transform defineTransform = Transform.PlaneToPlane(Plane.WorldXY, plane);
-      Transform posTransform = Transform.Scale(plane, scale, scale, scale);
-      result.Transform(posTransform * defineTransform);
+      Transform toPlane = Transform.PlaneToPlane(Plane.WorldXY, plane);
+      Transform scaling = Transform.Scale(plane, scale, scale, scale);
+      result.Transform(scaling * toPlane);
 
       access.SetItem(0, result);
     }

@@ -65,11 +65,10 @@ public sealed class ZonohedronDomeComponent : Component
   /// <param name="access">Data access.</param>
   protected override void Process(IDataAccess access)
   {
-    // The Rings input is read into tees; index order follows AddInputs: plane, height, rings,
-    // angle, proportion, ratio.
+    // Index order follows AddInputs: plane, height, rings, angle, proportion, ratio.
     access.GetItem(0, out Plane plane);
     access.GetItem(1, out double height);
-    access.GetItem(2, out int tees);
+    access.GetItem(2, out int rings);
     access.GetItem(3, out double angle);
     access.GetItem(4, out double proportion);
     access.GetItem(5, out double ratio);
@@ -87,7 +86,7 @@ public sealed class ZonohedronDomeComponent : Component
       return;
     }
 
-    Mesh? mesh = PolyhedraCommon.Geometry.ZonohedronDome.Create(tees, height, angle, proportion, ratio);
+    Mesh? mesh = PolyhedraCommon.Geometry.ZonohedronDome.Create(rings, height, angle, proportion, ratio);
     if (mesh is null)
     {
       access.AddError("Error calculating zome", "The zonohedron dome could not be created.");
