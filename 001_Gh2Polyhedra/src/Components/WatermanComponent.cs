@@ -8,7 +8,6 @@ using Grasshopper2.UI.Icon;
 using Grasshopper2.UI.Icon.Vector;
 using GrasshopperIO;
 using PolyhedraCommon.Geometry;
-using Rhino.Collections;
 using Rhino.Geometry;
 
 namespace Gh2Polyhedra.Components;
@@ -112,10 +111,8 @@ public sealed class WatermanComponent : Component
     Transform xf = xf2 * xf1;
     foreach (Polyline loop in loops)
     {
-      // Polyline derives from Point3dList, so this is the same object and the transform changes
-      // the loop in place; the curves and mesh below depend on that.
-      Point3dList list = loop;
-      _ = list.Transform(xf);
+      // The transform changes the loop in place; the curves and mesh below depend on that.
+      _ = loop.Transform(xf);
     }
 
     // Document tolerance is used both for curve building and for joining faces into the mesh.
