@@ -21,7 +21,7 @@ namespace Gh2Polyhedra
     /// <summary>
     /// Builds the plug-in icon from ten filled and outlined triangles.
     /// </summary>
-    private static global::Grasshopper2.UI.Icon.IIcon CreateIcon()
+    private static IIcon CreateIcon()
     {
       // All coordinates below sit on this 24-unit grid; changing the size would require rescaling
       // every triangle.
@@ -49,14 +49,14 @@ namespace Gh2Polyhedra
     /// Draws one triangular face of the icon: a fill of the given
     /// triangle's vertices, outlined with a thin neutral edge.
     /// </summary>
-    private static void Face(Builder builder, double[] triangle, global::Eto.Drawing.Color fill)
+    private static void Face(Builder builder, double[] triangle, Eto.Drawing.Color fill)
     {
       // Fill and edge scopes are nested so both apply to the same closed polyline and are released
       // together when drawing ends.
       using (builder.WithFill(fill))
       using (builder.WithEdge(s_edge, 0.4f))
       {
-        global::Gh2Polyhedra.IconArt.ClosedPolyline(builder, triangle);
+        IconArt.ClosedPolyline(builder, triangle);
       }
     }
 
