@@ -104,7 +104,7 @@ namespace Gh2Polyhedra.Components
       {
         IconArt.ClosedPolyline(b, verts);
         for (int i = 0; i < 5; i++)
-          b.Line(12, 12, verts[i * 2], verts[i * 2 + 1]);
+          b.Line(IconArt.Cx, IconArt.Cy, verts[i * 2], verts[i * 2 + 1]);
       }
       return new VectorIcon(b);
     }

@@ -114,9 +114,9 @@ namespace Gh2Polyhedra.Components
         IconArt.ClosedPolyline(b, v);
         // Indices 0, 4 and 8 are the x values of alternate hexagon vertices 0, 2 and 4. This gives
         // three spokes.
-        b.Line(12, 12, v[0], v[1]);
-        b.Line(12, 12, v[4], v[5]);
-        b.Line(12, 12, v[8], v[9]);
+        b.Line(IconArt.Cx, IconArt.Cy, v[0], v[1]);
+        b.Line(IconArt.Cx, IconArt.Cy, v[4], v[5]);
+        b.Line(IconArt.Cx, IconArt.Cy, v[8], v[9]);
       }
       return new VectorIcon(b);
     }

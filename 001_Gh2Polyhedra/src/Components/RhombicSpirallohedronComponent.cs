@@ -139,8 +139,8 @@ public sealed class RhombicSpirallohedronComponent : Component
         double ang = t * 2.0 * Math.PI * 1.75;
         // Radius grows from 1 to 8.5, keeping the spiral inside the 24-unit icon centred at 12.
         double rad = 1.0 + t * 7.5;
-        pts[j * 2] = 12.0 + (rad * Math.Cos(ang));
-        pts[(j * 2) + 1] = 12.0 + (rad * Math.Sin(ang));
+        pts[j * 2] = IconArt.Cx + (rad * Math.Cos(ang));
+        pts[(j * 2) + 1] = IconArt.Cy + (rad * Math.Sin(ang));
       }
       b.Polyline(pts);
     }

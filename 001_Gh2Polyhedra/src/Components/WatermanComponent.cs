@@ -142,13 +142,13 @@ public sealed class WatermanComponent : Component
     // A 7-atom CCP cluster — recognisable as Waterman's sphere lattice at icon size.
     using (b.WithEdge(IconArt.Teal, 0.9f))
     {
-      b.Circle(12.0, 12.0, 3.2);
+      b.Circle(IconArt.Cx, IconArt.Cy, 3.2);
       for (int k = 0; k < 6; ++k)
       {
         // Six neighbours at 60° steps, 6.4 from the centre, twice the 3.2 radius, so each circle
         // touches the centre circle.
         double ang = k * Math.PI / 3.0;
-        b.Circle(12.0 + (6.4 * Math.Cos(ang)), 12.0 + (6.4 * Math.Sin(ang)), 3.2);
+        b.Circle(IconArt.Cx + (6.4 * Math.Cos(ang)), IconArt.Cy + (6.4 * Math.Sin(ang)), 3.2);
       }
     }
 
