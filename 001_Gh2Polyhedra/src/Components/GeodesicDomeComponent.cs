@@ -96,7 +96,7 @@ namespace Gh2Polyhedra.Components
 
       Transform toPlane = Transform.PlaneToPlane(Plane.WorldXY, plane);
       // Scale is about the target plane origin, so it must multiply after the plane-to-plane map,
-      // which the product order on the next line ensures.
+      // which the product order below ensures.
       Transform scaling = Transform.Scale(plane, scale, scale, scale);
       result.Transform(scaling * toPlane);
 
